@@ -15,6 +15,19 @@ public static class CloudSave_Utils {
 	{
 		string encrypted = toBeEncrypted;
 
+		if(CloudSave_Config.useEncryption)
+		{
+			// the server's public key comes as hex strings
+			using (RSA rsa = RSA.Create())
+			{
+				RSAParameters publicKey = new RSAParameters();
+				publicKey.Modulus = Convert.FromHexString(CloudSave_UserSession.publicModulus);
+				publicKey.Exponent = Convert.FromHexString(CloudSave_UserSession.publicExponent);
+				rsa.ImportParameters(publicKey);
+				encrypted = Convert.ToBase64String(rsa.Encrypt(convertStringToBytes(toBeEncrypted), RSAEncryptionPadding.Pkcs1));
+			}
+		}
+
 		return encrypted;
 	}
 
@@ -22,6 +35,9 @@ public static class CloudSave_Utils {
 
 	public static void generateAESkeyAndIV()
 	{
+		// 32 characters make an AES-256 key, 16 the IV of one block
+		CloudSave_UserSession.AES_Key = GenRandomString(32);
+		CloudSave_UserSession.AES_IV = GenRandomString(16);
 	}
 
 	public static string AES_encrypt(string input)
@@ -43,6 +59,12 @@ public static class CloudSave_Utils {
 
 		string encryptedData = input;
 
+		using (Aes aes = Aes.Create())
+		{
+			aes.Key = convertStringToBytes(CloudSave_UserSession.AES_Key);
+			encryptedData = Convert.ToBase64String(aes.EncryptCbc(convertStringToBytes(input), convertStringToBytes(CloudSave_UserSession.AES_IV)));
+		}
+
 		return encryptedData;
 	}
 
@@ -60,6 +82,20 @@ public static class CloudSave_Utils {
 		}
 
 		string decryptedData = input;
+
+		try
+		{
+			using (Aes aes = Aes.Create())
+			{
+				aes.Key = convertStringToBytes(CloudSave_UserSession.AES_Key);
+				decryptedData = convertBytesToString(aes.DecryptCbc(Convert.FromBase64String(input), convertStringToBytes(CloudSave_UserSession.AES_IV)));
+			}
+		}
+		catch (Exception e)
+		{
+			Debug.LogError("The string can't be decrypted in AES: " + e.Message);
+			return "";
+		}
 
 		return decryptedData;
 	}
@@ -266,13 +302,13 @@ public static class CloudSave_Utils {
 		int iEndErr = errorText.IndexOf('>', iError);
 		if(iEndErr >= 0)
 		{
-			errorText = errorText.Substring(iError + errorTag.Length, iEndErr - (iError + errorTag.Length)); // "25#err_02"
+			errorText = errorText.Substring(iError + errorTag.Length, iEndErr - (iError + errorTag.Length)); // "25"
 		}
-		int iDash = errorText.IndexOf('#');
+		int iDash = text.IndexOf('#', iError);
 		if(iDash >= 0)
 		{
-			errorExtCode = errorText.Substring(iDash+1); // "err_02"
-			errorText = errorText.Substring(0, iDash); //"25"
+			errorExtCode = text.Substring(iDash+1).Split('<', '>')[0]; // "err_02"
+			errorText = errorText.Split('#')[0]; //"25"
 		}
 		return true;
 	}

@@ -1,0 +1,7 @@
+public class CloudSave_Debug
+{
+	/// <summary>
+	/// Logs every server reply.
+	/// </summary>
+	public static bool debugLog = false;
+}
