@@ -308,7 +308,6 @@ public static class CloudSave_Utils {
 		if(iDash >= 0)
 		{
 			errorExtCode = text.Substring(iDash+1).Split('<', '>')[0]; // "err_02"
-			errorText = errorText.Split('#')[0]; //"25"
 		}
 		return true;
 	}
