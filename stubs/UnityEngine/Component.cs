@@ -24,13 +24,11 @@ namespace UnityEngine
 			set { m_GameObject.name = value; }
 		}
 
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return m_GameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() where T : Component { return m_GameObject.GetComponents<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return m_GameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() where T : Component { return m_GameObject.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
 	}
 
 	public class Transform : Component, IEnumerable

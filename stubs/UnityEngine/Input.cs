@@ -11,8 +11,6 @@ namespace UnityEngine
 		Backspace,
 		Tab,
 		Return,
-		Escape,
-		Space,
 		Delete,
 		UpArrow,
 		DownArrow,
@@ -82,7 +80,6 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; } = 1f / 60;
-		public static int frameCount { get; internal set; }
 	}
 
 	public static class GUIUtility
@@ -96,12 +93,6 @@ namespace UnityEngine
 	public enum TouchScreenKeyboardType
 	{
 		Default,
-		ASCIICapable,
-		NumbersAndPunctuation,
-		URL,
-		NumberPad,
-		PhonePad,
-		NamePhonePad,
 		EmailAddress,
 	}
 

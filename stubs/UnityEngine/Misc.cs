@@ -12,11 +12,6 @@ namespace UnityEngine
 			Console.WriteLine(message);
 		}
 
-		public static void LogWarning(object message)
-		{
-			Console.WriteLine("Warning: " + message);
-		}
-
 		public static void LogError(object message)
 		{
 			Console.Error.WriteLine("Error: " + message);
@@ -63,14 +58,9 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor,
 		OSXPlayer,
-		WindowsPlayer,
-		WindowsEditor,
 		IPhonePlayer,
-		Android,
 		LinuxPlayer,
-		LinuxEditor,
 		WebGLPlayer,
 	}
 

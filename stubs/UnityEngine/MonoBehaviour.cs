@@ -303,7 +303,6 @@ namespace UnityEngine
 		internal static void StepFrame()
 		{
 			Time.time += Time.deltaTime;
-			Time.frameCount++;
 			MonoBehaviour[] current = behaviours.ToArray();
 			foreach (MonoBehaviour b in current)
 			{

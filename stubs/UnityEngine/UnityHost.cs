@@ -118,7 +118,6 @@ namespace UnityEngine
 			Scene.Clear();
 			Input.Clear();
 			Time.time = 0;
-			Time.frameCount = 0;
 		}
 	}
 }
