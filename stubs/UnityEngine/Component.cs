@@ -80,11 +80,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetParent(Transform newParent)
-		{
-			SetParent(newParent, true);
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale); }

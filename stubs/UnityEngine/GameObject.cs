@@ -253,13 +253,8 @@ namespace UnityEngine
 
 		public Component[] GetComponentsInChildren(Type type)
 		{
-			return GetComponentsInChildren(type, false);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
 			List<Component> found = new List<Component>();
-			CollectInChildren(type, includeInactive, found);
+			CollectInChildren(type, false, found);
 			return found.ToArray();
 		}
 
@@ -293,11 +288,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, SendMessageOptions.RequireReceiver);
 		}
 
 		/// <summary>

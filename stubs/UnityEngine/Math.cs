@@ -168,7 +168,6 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
@@ -201,14 +200,6 @@ namespace UnityEngine
 			lock (generator)
 			{
 				return max <= min ? min : generator.Next(min, max);
-			}
-		}
-
-		public static float Range(float min, float max)
-		{
-			lock (generator)
-			{
-				return min + (float)generator.NextDouble() * (max - min);
 			}
 		}
 	}

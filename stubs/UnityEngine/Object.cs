@@ -83,17 +83,12 @@ namespace UnityEngine
 			obj.destroyed = true;
 		}
 
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)CloneObject(original, null);
-		}
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)CloneObject(original, position);
 		}
 
-		static Object CloneObject(Object original, Vector3? position)
+		static Object CloneObject(Object original, Vector3 position)
 		{
 			GameObject source = original as GameObject;
 			Component sourceComponent = original as Component;
@@ -116,7 +111,7 @@ namespace UnityEngine
 					CopyFields(from, (Component)pair.Value, map);
 				}
 			}
-			clone.transform.position = position ?? source.transform.position;
+			clone.transform.position = position;
 			if (clone.activeSelf)
 			{
 				clone.ActivateHierarchy();
