@@ -114,4 +114,60 @@ public class MUIInputTextTests : MUITestBase
 		Key(KeyCode.Backspace);
 		Assert.True(tip.activeSelf);
 	}
+
+	// on a device with its own keyboard: the field waits 0.3 s after opening it before it hands the
+	// keyboard its text
+	static TouchScreenKeyboard OpenTouchKeyboard()
+	{
+		UnityHost.SetTouchScreenKeyboardSupported(true);
+		Click(0, 0.75f);
+		UnityHost.Step(20);
+		return UnityHost.TouchKeyboard;
+	}
+
+	[Fact]
+	public void TheDeviceKeyboardOpensWithTheTextAndItsTextIsTakenOnDoneNotOnCancel()
+	{
+		Obj("Game", form, 0, 0).AddComponent<CloudSave_GameInterface>();
+		a.emailInput = true;
+		a.touchScreenKbdPlaceholderText = "Mail";
+		a.text = "me";
+		TouchScreenKeyboard keyboard = OpenTouchKeyboard();
+		Assert.Equal("me", keyboard.text);
+		Assert.Equal(TouchScreenKeyboardType.EmailAddress, keyboard.type);
+		Assert.False(keyboard.secure);
+		Assert.Equal("Mail", keyboard.placeholder);
+		Assert.False(TouchScreenKeyboard.hideInput);
+		UnityHost.TypeOnTouchKeyboard("@x.org");
+		UnityHost.Step();
+		Assert.Equal("me", a.text);
+		UnityHost.CloseTouchKeyboard(true);
+		UnityHost.Step();
+		Assert.Equal("me@x.org", a.text);
+		Assert.Null(UnityHost.TouchKeyboard);
+		OpenTouchKeyboard();
+		UnityHost.TypeOnTouchKeyboard("z");
+		UnityHost.CloseTouchKeyboard(false);
+		UnityHost.Step();
+		Assert.Equal("me@x.org", a.text);
+	}
+
+	[Fact]
+	public void WithHiddenInputTheFieldFollowsTheDeviceKeyboardAndCancelPutsBackTheOldText()
+	{
+		a.hideTouchScreenKbdInput = true;
+		a.passwordInput = true;
+		a.text = "ab";
+		TouchScreenKeyboard keyboard = OpenTouchKeyboard();
+		Assert.True(TouchScreenKeyboard.hideInput);
+		Assert.True(keyboard.secure);
+		UnityHost.TypeOnTouchKeyboard("cd");
+		UnityHost.Step();
+		Assert.Equal("abcd", a.text);
+		Assert.Equal("••••", a.textMesh.text);
+		UnityHost.CloseTouchKeyboard(false);
+		UnityHost.Step();
+		Assert.Equal("ab", a.text);
+		Assert.Null(UnityHost.TouchKeyboard);
+	}
 }

@@ -97,7 +97,8 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// The device's own keyboard. This machine has none unless the host says so.
+	/// The device's own keyboard. This machine has none unless the host says so; the host reaches
+	/// the one open now through UnityHost.
 	/// </summary>
 	public class TouchScreenKeyboard
 	{
@@ -112,14 +113,26 @@ namespace UnityEngine
 		public static bool isSupported { get; internal set; }
 		public static bool hideInput { get; set; }
 
+		// the keyboard opened last
+		internal static TouchScreenKeyboard opened;
+
 		public string text = "";
 		public bool active = true;
 		public Status status = Status.Visible;
+
+		// what Open was given, for the host to read
+		public TouchScreenKeyboardType type { get; private set; }
+		public bool secure { get; private set; }
+		public string placeholder { get; private set; }
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
 		{
 			TouchScreenKeyboard keyboard = new TouchScreenKeyboard();
 			keyboard.text = text;
+			keyboard.type = keyboardType;
+			keyboard.secure = secure;
+			keyboard.placeholder = textPlaceholder;
+			opened = keyboard;
 			return keyboard;
 		}
 	}

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine), which cannot run here: the host side, which plays
-// the engine's part. It steps frames and feeds the pointer, the keys and the screen.
+// the engine's part. It steps frames and feeds the pointer, the keys, the device keyboard and the
+// screen.
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -111,12 +112,43 @@ namespace UnityEngine
 		}
 
 		/// <summary>
+		/// The device keyboard that is open now, or null.
+		/// </summary>
+		public static TouchScreenKeyboard TouchKeyboard
+		{
+			get
+			{
+				TouchScreenKeyboard keyboard = TouchScreenKeyboard.opened;
+				return keyboard != null && keyboard.active ? keyboard : null;
+			}
+		}
+
+		/// <summary>
+		/// Types on the open device keyboard: its text grows as a device's would.
+		/// </summary>
+		public static void TypeOnTouchKeyboard(string text)
+		{
+			TouchKeyboard.text += text;
+		}
+
+		/// <summary>
+		/// Ends the open device keyboard with Done, or with Cancel.
+		/// </summary>
+		public static void CloseTouchKeyboard(bool done)
+		{
+			TouchScreenKeyboard keyboard = TouchKeyboard;
+			keyboard.status = done ? TouchScreenKeyboard.Status.Done : TouchScreenKeyboard.Status.Canceled;
+			keyboard.active = false;
+		}
+
+		/// <summary>
 		/// Destroys every object and clears time and input, for a new scene.
 		/// </summary>
 		public static void Reset()
 		{
 			Scene.Clear();
 			Input.Clear();
+			TouchScreenKeyboard.opened = null;
 			Time.time = 0;
 		}
 	}
