@@ -31,8 +31,8 @@ public class MUI_setup_LineBreak : MonoBehaviour
 		if (breakLine)
 		{
 			BreakNowText(notifyChangedAfterUpdate);
-			// Listeners are notified only by the first wrap in Update, or by a TextChanged that
-			// arrived before it.
+			// Listeners are notified only by the first wrap, here or in OnEnable, or by a
+			// TextChanged that arrived before it.
 			notifyChangedAfterUpdate = false;
 		}
 	}
@@ -41,7 +41,8 @@ public class MUI_setup_LineBreak : MonoBehaviour
 	{
 		if (updateOnEnable)
 		{
-			BreakNow();
+			BreakNowText(notifyChangedAfterUpdate);
+			notifyChangedAfterUpdate = false;
 		}
 	}
 

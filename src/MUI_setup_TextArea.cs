@@ -23,7 +23,11 @@ public class MUI_setup_TextArea : MonoBehaviour
 
 	public void TextChangedAfterLineBreak()
 	{
-		Fit();
+		// a line break that wakes first may wrap in its OnEnable, before this wakes; Start fits then
+		if (textMesh != null)
+		{
+			Fit();
+		}
 	}
 
 	protected void Fit()

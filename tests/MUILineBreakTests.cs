@@ -88,5 +88,21 @@ public class MUILineBreakTests : MUITestBase
 		lb.TextChanged();
 		UnityHost.Step();
 		Assert.True(scroll.HaveClippedContents());
+
+		// a text that wraps in OnEnable, beside a text area, tells the scroll of that first wrap
+		lb.GetComponent<TextMesh>().text = "short";
+		lb.TextChanged();
+		UnityHost.Step();
+		MUI_setup_LineBreak chained = Para(container, Fox + " " + Fox, 4);
+		chained.gameObject.SetActive(false);
+		chained.updateOnEnable = true;
+		MUI_setup_TextArea area = chained.gameObject.AddComponent<MUI_setup_TextArea>();
+		area.W = area.H = 100;
+		chained.transform.localPosition = new Vector3(-2, 2, 0);
+		UnityHost.Step();
+		Assert.False(scroll.HaveClippedContents());
+		chained.gameObject.SetActive(true);
+		UnityHost.Step();
+		Assert.True(scroll.HaveClippedContents());
 	}
 }
