@@ -309,8 +309,9 @@ public class MUI_InputText : MonoBehaviour
             yield return new WaitForSeconds(0.3f); //wydaje się, że na tablecie, dopiero gdyw ten czas klawiatura otwiera się prawidłowo i pokazuje placeholder
 
             // The text is set again after the wait, so the keyboard holds the current text once it
-            // is fully open.
-            touchKeyboard.text = textBeforeCursor;
+            // is fully open, unless CloseKeyboard has dropped it meanwhile.
+            if (touchKeyboard != null)
+                touchKeyboard.text = textBeforeCursor;
         }
 
         // With visible touch input, the native keyboard does all editing. The result is applied

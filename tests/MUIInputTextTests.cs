@@ -150,6 +150,16 @@ public class MUIInputTextTests : MUITestBase
 		UnityHost.CloseTouchKeyboard(false);
 		UnityHost.Step();
 		Assert.Equal("me@x.org", a.text);
+
+		// B opened within A's wait closes A's keyboard; A just ends
+		Click(0, 0.75f);
+		Click(0, -1.25f);
+		UnityHost.Step(20);
+		UnityHost.TypeOnTouchKeyboard("b");
+		UnityHost.CloseTouchKeyboard(true);
+		UnityHost.Step();
+		Assert.Equal("me@x.org", a.text);
+		Assert.Equal("b", b.text);
 	}
 
 	[Fact]
