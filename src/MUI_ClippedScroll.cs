@@ -578,7 +578,7 @@ public class MUI_ClippedScroll : MonoBehaviour
 		UpdateMaterials(container, ref p_contentBounds);
 		
 		// margin bounds just a bit so rounding errors won't flick the scrolls too easily
-		if (p_contentBounds.size.x > clipArea.size.x) p_contentBounds.min += new Vector3(0,0.1f,0);
+		if (p_contentBounds.size.x > clipArea.size.x) p_contentBounds.min -= new Vector3(0.1f,0,0);
 		// Extends the content downward by 0.1 so rounding does not toggle the vertical bar.
 		if (p_contentBounds.size.y > clipArea.size.y) p_contentBounds.min -= new Vector3(0,0.1f,0); 
 		// NOTE: position adjustmemt 0.1f because scale seems to be offset by small amount
