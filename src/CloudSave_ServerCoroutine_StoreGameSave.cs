@@ -26,9 +26,9 @@ public class CloudSave_ServerCoroutine_StoreGameSave : CloudSave_ServerCoroutine
 		storeSaveResult = false;
 
 		if(!CloudSave_UserSession.IsEncryptionEstablished()) {
-			CloudSave_ServerCoroutine openSLL = CloudSave_ServerCoroutine.Instantiate( CoroutineType.OpenSSLSession, new CloudSave_CoroutineCallback_InfoOnly(callback) );
-			yield return StartCoroutine( openSLL.Run() );
-			openSLL.Destroy();
+			CloudSave_ServerCoroutine openSSL = CloudSave_ServerCoroutine.Instantiate( CoroutineType.OpenSSLSession, new CloudSave_CoroutineCallback_InfoOnly(callback) );
+			yield return StartCoroutine( openSSL.Run() );
+			openSSL.Destroy();
 		}
 
 		if(CloudSave_UserSession.IsEncryptionEstablished() && CloudSave_UserSession.IsLoggedIn()) {
