@@ -88,15 +88,15 @@ public static class CloudSave_UserSession
 		}
 
 		uint idTemp = id;
-		uint cheksumTemp = 0;
+		uint checksumTemp = 0;
 		for(;idTemp>0;idTemp /= 10)
 		{
-			cheksumTemp += idTemp % 10;
-			if(cheksumTemp > 15)
-				cheksumTemp -= 15;
+			checksumTemp += idTemp % 10;
+			if(checksumTemp > 15)
+				checksumTemp -= 15;
 		}
 
-		return (cheksumTemp ^ 8) & 15;
+		return (checksumTemp ^ 8) & 15;
 	}
 
 	public static uint GetUIDFromAccountID(uint id)
@@ -121,7 +121,7 @@ public static class CloudSave_UserSession
 		{
 			s = uidAlphabet[0] + s;
 		}
-		if(s.Length != 7)
+		if(s.Length != uidLength)
 		{
 			Debug.LogError("suid - invalid length");
 		}
@@ -131,14 +131,14 @@ public static class CloudSave_UserSession
 	public static bool GetAccountIDFromStringUID(string suid, out uint id)
 	{
 		id = 0;
-		if(suid.Length != 7)
+		if(suid.Length != uidLength)
 		{
 			return false;
 		}
 
 		suid = suid.ToUpper();
 		uint uid = 0;
-		for(int i=0;i<7;i++)
+		for(int i=0;i<uidLength;i++)
 		{
 			char c = suid[i];
 			int cnt = 0;
