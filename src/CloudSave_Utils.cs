@@ -304,10 +304,10 @@ public static class CloudSave_Utils {
 		{
 			errorText = errorText.Substring(iError + errorTag.Length, iEndErr - (iError + errorTag.Length)); // "25"
 		}
-		int iDash = text.IndexOf('#', iError);
-		if(iDash >= 0)
+		int iHash = text.IndexOf('#', iError);
+		if(iHash >= 0)
 		{
-			errorExtCode = text.Substring(iDash+1).Split('<', '>')[0]; // "err_02"
+			errorExtCode = text.Substring(iHash+1).Split('<', '>')[0]; // "err_02"
 		}
 		return true;
 	}
