@@ -225,7 +225,7 @@ public class MUI_ClippedScroll : MonoBehaviour
    void Update()
     {
 		// Packs both dimensions into one int. For example, 1920x1080 gives 1920 + 1080·65536 =
-		// 70778880. This stays unique while the width is below 65536.
+		// 70780800. This stays unique while the width is below 65536.
 		if (lastScreenSizeChecksum != MUI_Screen.width + (MUI_Screen.height << 16)) {
 			lastScreenSizeChecksum = MUI_Screen.width + (MUI_Screen.height << 16);
 
@@ -338,11 +338,11 @@ public class MUI_ClippedScroll : MonoBehaviour
 		
 		// Undoes the shift of this object, so the content keeps its world position while the clip
 		// window moves.
-		foreach (Transform transform in container.transform) {
+		foreach (Transform child in container.transform) {
 			
-			p_bkgPos = transform.localPosition;
+			p_bkgPos = child.localPosition;
 			p_bkgPos.y -= diff2;
-			transform.localPosition = p_bkgPos;
+			child.localPosition = p_bkgPos;
 		}
 		if (scrollbarHorz != null) {
 			p_bkgPos = scrollbarHorz.transform.localPosition;
@@ -381,7 +381,7 @@ public class MUI_ClippedScroll : MonoBehaviour
 		
 		Bounds p_bounds = new Bounds(Vector3.zero, Vector3.zero);
 		UpdateMaterials(container, ref p_bounds);
-		p_bounds.min -= new Vector3(0,0.1f,0);
+		p_bounds.min -= new Vector3(0,boundsMarginY,0);
 		
 		Vector2 p_size = scrollSize;
 		// Height in the scroll's local units, with a floor of 1. For example, contents 12 world
@@ -401,11 +401,11 @@ public class MUI_ClippedScroll : MonoBehaviour
 		p_bkgPos.y += diff2;
 		this.gameObject.transform.localPosition = p_bkgPos;
 
-		foreach (Transform transform in container.transform) {
+		foreach (Transform child in container.transform) {
 			
-			p_bkgPos = transform.localPosition;
+			p_bkgPos = child.localPosition;
 			p_bkgPos.y -= diff2;
-			transform.localPosition = p_bkgPos;
+			child.localPosition = p_bkgPos;
 		}
 		if (scrollbarHorz != null) {
 			p_bkgPos = scrollbarHorz.transform.localPosition;
@@ -442,7 +442,7 @@ public class MUI_ClippedScroll : MonoBehaviour
 	    Renderer renderer = go.GetComponent<Renderer>();
 	    
 	    if (renderer != null) {
-	    	if (! (renderer.material == null)) {
+	    	if (renderer.material != null) {
 	    		renderer.material.SetFloat("_ClipMinX", clipArea.min.x);
 	    		renderer.material.SetFloat("_ClipMaxX", clipArea.max.x);
 	    		renderer.material.SetFloat("_ClipMinY", clipArea.min.y);
@@ -578,9 +578,9 @@ public class MUI_ClippedScroll : MonoBehaviour
 		UpdateMaterials(container, ref p_contentBounds);
 		
 		// margin bounds just a bit so rounding errors won't flick the scrolls too easily
-		if (p_contentBounds.size.x > clipArea.size.x) p_contentBounds.min -= new Vector3(0.1f,0,0);
+		if (p_contentBounds.size.x > clipArea.size.x) p_contentBounds.min -= new Vector3(boundsMarginX,0,0);
 		// Extends the content downward by 0.1 so rounding does not toggle the vertical bar.
-		if (p_contentBounds.size.y > clipArea.size.y) p_contentBounds.min -= new Vector3(0,0.1f,0); 
+		if (p_contentBounds.size.y > clipArea.size.y) p_contentBounds.min -= new Vector3(0,boundsMarginY,0); 
 		// NOTE: position adjustmemt 0.1f because scale seems to be offset by small amount
 		
 		// make sure there's object
