@@ -481,9 +481,9 @@ public class MUI_InputText : MonoBehaviour
 
                 if (pos > textBeforeCursor.Length)
                 {
-                    var cAfetr = Mathf.Min(pos - textBeforeCursor.Length, textAfterCursor.Length);
-                    textBeforeCursor = textBeforeCursor + textAfterCursor.Substring(0, cAfetr);
-                    textAfterCursor = textAfterCursor.Substring(cAfetr);
+                    var cAfter = Mathf.Min(pos - textBeforeCursor.Length, textAfterCursor.Length);
+                    textBeforeCursor = textBeforeCursor + textAfterCursor.Substring(0, cAfter);
+                    textAfterCursor = textAfterCursor.Substring(cAfter);
 
                     if (touchKeyboard != null) //hmm, przy mobile jeszcze przepisuję w inną stronę. Clicki chyba po update są pobierane w clupdate, czyli jakby przed i dlatego tu trzeba odświeżać tak samo i szczególnie na mobile tak naprawdę nie powinny być clicki przy klawiaturze
                     {
@@ -728,13 +728,13 @@ public class MUI_InputText : MonoBehaviour
 
     protected float GetTextWidth(string txt, bool restoreOldText)
     {
-        float i = 0;
+        float width = 0;
         for (int j = 0; j < txt.Length; j++)
         {
-            i += GetCharWidth(txt[j], restoreOldText && (j == txt.Length - 1));
+            width += GetCharWidth(txt[j], restoreOldText && (j == txt.Length - 1));
         }
 
-        return i;
+        return width;
     }
 
     protected void CreateCursor()
@@ -743,7 +743,7 @@ public class MUI_InputText : MonoBehaviour
             return;
 
         //czemu Instantiate.TextMesh zwraca null ? bo to texmesh jest...
-        GameObject cursor = Instantiate(textMesh.gameObject, textMesh.gameObject.transform.position, textMesh.gameObject.transform.rotation) as GameObject;
+        GameObject cursor = Instantiate(textMesh.gameObject, textMesh.gameObject.transform.position, textMesh.gameObject.transform.rotation);
         textMeshCursor = cursor.GetComponent<TextMesh>();
 
 
