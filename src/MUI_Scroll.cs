@@ -294,8 +294,8 @@ public class MUI_Scroll : MonoBehaviour
 		{
 			if (useBoundary)
 			{
-				float pointerX = Input.mousePosition.x * 1f / Screen.width;
-				float pointerY = Input.mousePosition.y * 1f / Screen.height;
+				float pointerX = Input.mousePosition.x / Screen.width;
+				float pointerY = Input.mousePosition.y / Screen.height;
 
 				// boundary is (minX, minY, maxX, maxY) as fractions of the screen, from 0 to 1.
 				if (pointerX < boundary.x || pointerY < boundary.y || pointerX > boundary.z || pointerY > boundary.w)
@@ -341,8 +341,8 @@ public class MUI_Scroll : MonoBehaviour
 			bool doIt = true;
 			if (useBoundary)
 			{
-				float pointerX = Input.mousePosition.x * 1f / Screen.width;
-				float pointerY = Input.mousePosition.y * 1f / Screen.height;
+				float pointerX = Input.mousePosition.x / Screen.width;
+				float pointerY = Input.mousePosition.y / Screen.height;
 
 				if (pointerX < boundary.x || pointerY < boundary.y || pointerX > boundary.z || pointerY > boundary.w)
 				{
